@@ -11,11 +11,6 @@ namespace TradeEA.Client.ViewModels
 {
     public class AutoTradeViewModelBase : AutoBalanceValuesBase
     {
-        /// <summary>
-        /// This event hides the base BalanceChanged, and only the base event is raised by the
-        /// balance setter.
-        /// </summary>
-        public event Action<double> BalanceChanged;
         public IActionViewModel Base { get; private set; }
         protected readonly IAutoTradeModelBase _tradeModel;
         private readonly IDialogCoordinator _dialogCoordinator;
@@ -24,9 +19,12 @@ namespace TradeEA.Client.ViewModels
         private string _requestDescription;
         private double _initialBalance;
 
-        public AutoTradeViewModelBase(IAutoTradeModelBase tradeModel, IDialogCoordinator dialogCoordinator) :base(tradeModel)
+        public AutoTradeViewModelBase(IAutoTradeModelBase tradeModel, IActionViewModel actionViewModel, IDialogCoordinator dialogCoordinator) :base(tradeModel)
         {
             _tradeModel = tradeModel;
+            Base = actionViewModel;
+            Base.IsAuto = true;
+            Base.RequestSubmitted += OnSubmit;
             _dialogCoordinator = dialogCoordinator;
 
             _tradeModel.MessageRequest += TradeModelMessageRequest;
@@ -38,8 +36,6 @@ namespace TradeEA.Client.ViewModels
         public bool IsRunning
         {
             get { return _isRunning; }
-            // Base is read here but never assigned in the shown code, so setting this before Base
-            // is set throws.
             set
             {
                 Base.CanChangeSymbol = !value;

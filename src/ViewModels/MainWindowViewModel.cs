@@ -10,11 +10,11 @@ using Client.GUI.Base.Prism;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Expression.Interactivity.Core;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using TradeEA.Client.Views;
 using TradePlugin.Proxy.Data;
 using Localization = Client.GUI.Base.Properties.Translations;
-using ServerNames = Client.GUI.Base.Properties.ServerNames;
+using ServerNames = TradeEA.Client.Properties.ServerNames;
 
 namespace TradeEA.Client.ViewModels
 {
@@ -63,6 +63,9 @@ namespace TradeEA.Client.ViewModels
 
         [Dependency]
         public OrdersViewModel OrdersViewModel { get; set; }
+
+        [Dependency]
+        public MidlineTradingViewModel MidlineTradingViewModel { get; set; }
 
         #endregion
 
@@ -140,6 +143,7 @@ namespace TradeEA.Client.ViewModels
             _serverName = (accountInfo.Server ?? "").Split('-').First();
 
             WindowLoading = new ActionCommand(OnWindowLoading);
+            WindowClosing = ClosingCommand;
         }
 
         private void OnWindowLoading()

@@ -11,6 +11,7 @@ using Client.GUI.Base.Prism;
 using Client.GUI.Base.Storages;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Practices.Prism.Commands;
+using Microsoft.Practices.Prism.Events;
 using NLog;
 using Shared.Public;
 using TradePlugin.Proxy.Data;
@@ -237,7 +238,8 @@ namespace TradeEA.Client.ViewModels
             IFxConfigurationStorage fxConfigurationStorage,
             IProgressViewModel progressViewModel,
             NewOrderModel newOrderModel,
-            ForexTradeModel forexModel)
+            ForexTradeModel forexModel,
+            IEventAggregator eventAggregator)
         {
             Logger = LogManager.GetLogger(GetType().Name);
 
@@ -248,6 +250,7 @@ namespace TradeEA.Client.ViewModels
             _forexModel = forexModel;
 
             _newOrderModel.FxCallback += _newOrderModel_FxCallback;
+            eventAggregator.GetEvent<CompositePresentationEvent<FxRequest>>().Subscribe(DoRequest);
 
             _symbolSpy.SymbolSelected += SymbolSpyOnSymbolSelected;
 
@@ -277,6 +280,7 @@ namespace TradeEA.Client.ViewModels
 
         private void _newOrderModel_FxCallback(FxRequest request, BoRequestCallback callback)
         {
+            _progressViewModel.Callback(request, callback);
             var requestText = request?.ToStringLocalized();
             if (callback.IsError)
             {

@@ -11,7 +11,7 @@ using Client.GUI.Base.Prism;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Unity.Utility;
 using NLog;
 using Shared.Public;

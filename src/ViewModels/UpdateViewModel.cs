@@ -7,7 +7,7 @@ using Client.GUI.Base.Extensions;
 using Client.GUI.Base.Prism;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Expression.Interactivity.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 using TradeEA.Client.Properties;
 using TradeEA.Client.Views;
 using Translations = Client.GUI.Base.Properties.Translations;

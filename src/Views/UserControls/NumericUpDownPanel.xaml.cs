@@ -92,8 +92,8 @@ namespace TradeEA.Client.Views.UserControls
             this.AmountUpDown.ValueChanged += this.OnValueChanged;
             this.AmountUpDown.Loaded += this.OnLoaded;
             this.AmountUpDown.LostKeyboardFocus += this.AmountUpDownOnLostKeyboardFocus;
-            this.AmountUpDown.ValueIncremented += this.AmountUpDownOnIncrementDecrement;
-            this.AmountUpDown.ValueDecremented += this.AmountUpDownOnIncrementDecrement;
+            this.AmountUpDown.ValueIncremented += AmountUpDownOnIncrementDecrement;
+            this.AmountUpDown.ValueDecremented += AmountUpDownOnIncrementDecrement;
         }
 
         /// <summary>
