@@ -102,15 +102,14 @@ namespace TradeEA.Client.ViewModels
         public decimal SelectedAmount
         {
             get { return _selectedAmount; }
-            // The derived values are computed before the field is stored, but they use only the
-            // incoming value, except the lots, which read the old SelectedAmount through
-            // CalculateCurrentLots. A zero margin requirement throws DivideByZeroException here.
+            // The field is stored first, so the lots are computed from the new amount. A zero
+            // margin requirement throws DivideByZeroException here.
             set
             {
+                SetProperty(ref _selectedAmount, value);
                 ProfitTarget = TakeProfit * value;
                 LargestLoss = StopLoss * value;
                 CurrentLots = CalculateCurrentLots(CurrentQuote.MarginRequired);
-                SetProperty(ref _selectedAmount, value);
             }
         }
 

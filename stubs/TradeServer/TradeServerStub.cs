@@ -106,7 +106,7 @@ namespace TradeServer
 
         public void Tick()
         {
-            Action closed = null, prices;
+            Action account, prices;
             lock (_lock)
             {
                 var now = Now();
@@ -117,17 +117,15 @@ namespace TradeServer
                 {
                     Close(trade, now);
                 }
-                if (expired.Count > 0)
-                {
-                    closed = Snapshot(true);
-                }
+                // The account goes out on every tick, as a server's free margin follows prices.
+                account = Snapshot(expired.Count > 0);
                 foreach (var price in _prices.Values)
                 {
                     price.Bid += _random.Next(-3, 4) * price.Point;
                 }
                 prices = PriceSnapshot();
             }
-            closed?.Invoke();
+            account();
             prices();
         }
 
