@@ -26,13 +26,16 @@ namespace TradeEA.Tests
         public readonly List<string> Messages = new List<string>();
         public DateTimeOffset Now = new DateTimeOffset(2024, 5, 6, 9, 0, 0, TimeSpan.Zero);
 
-        public Program()
+        public Program(bool connect = true)
         {
             Server = new TradeServerStub(() => Now);
             Container = Bootstrapper.Register(new UnityContainer(), Server, Server);
             Container.RegisterType<IUpdateViewModel, UpdateViewModelDummy>();
             Container.RegisterInstance<IDialogCoordinator>(new RecordingDialogCoordinator(Messages));
-            Container.Resolve<ProxyClient>().Connect();
+            if (connect)
+            {
+                Container.Resolve<ProxyClient>().Connect();
+            }
             Container.Resolve<ISettingsModel>().Settings = new Settings { OneClickEnabled = true };
         }
 

@@ -11,8 +11,7 @@ namespace Client.GUI.Base
     {
         /// <summary>
         /// Registers the library's models, storages and services as singletons. ProxyClient and
-        /// IEventAggregator must be registered before; the connection state machine is created
-        /// here so that it listens from the start.
+        /// IEventAggregator must be registered before.
         /// </summary>
         public static IUnityContainer RegisterGuiBase(this IUnityContainer container)
         {
@@ -29,7 +28,6 @@ namespace Client.GUI.Base
             container.RegisterType<IFxConfigurationStorage, FxConfigurationStorage>(new ContainerControlledLifetimeManager());
             container.RegisterType<ForegroundTracker>(new ContainerControlledLifetimeManager());
             container.RegisterType<ConnectionStateMachine>(new ContainerControlledLifetimeManager());
-            container.Resolve<ConnectionStateMachine>();
             return container;
         }
     }
