@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using Client.Core.EventStateMachines;
 using Client.GUI.Base.Communication;
@@ -26,7 +27,9 @@ namespace TradeEA.Client
         {
             base.OnStartup(e);
 
-            var server = new TradeServerStub();
+            // The stand-in answers after a network's round trip, so a trade's progress dialog is
+            // up before its answer comes, as with the real server.
+            var server = new TradeServerStub(latency: TimeSpan.FromMilliseconds(300));
             _container = Bootstrapper.Register(new UnityContainer(), server, server);
             _container.Resolve<ConnectionStateMachine>();
             _container.Resolve<ProxyClient>().Connect();

@@ -23,6 +23,7 @@ namespace TradeServer
 
         private readonly object _lock = new object();
         private readonly Func<DateTimeOffset> _clock;
+        private readonly TimeSpan _latency;
         private readonly Random _random = new Random();
         private readonly Dictionary<string, Price> _prices = new Dictionary<string, Price>();
         private readonly List<SymbolConfiguration> _boSymbols = new List<SymbolConfiguration>();
@@ -35,9 +36,13 @@ namespace TradeServer
         private long _nextTicket = 1000;
         private Timer _timer;
 
-        public TradeServerStub(Func<DateTimeOffset> clock = null)
+        /// <summary>
+        /// Each answer to a request comes after the latency, as it would over a network.
+        /// </summary>
+        public TradeServerStub(Func<DateTimeOffset> clock = null, TimeSpan latency = default(TimeSpan))
         {
             _clock = clock ?? (() => DateTimeOffset.Now);
+            _latency = latency;
             AddPrice("EURUSD", 5, 1.08500m, 0.00010m, 1000m, 100000m);
             AddPrice("GBPUSD", 5, 1.26500m, 0.00015m, 0m, 0m);
             AddPrice("USDJPY", 3, 151.250m, 0.015m, 1000m, 660m);
@@ -154,6 +159,7 @@ namespace TradeServer
         {
             BoRequestCallback answer;
             Action raise;
+            Thread.Sleep(_latency);
             lock (_lock)
             {
                 answer = OpenTrade(request);
@@ -167,6 +173,7 @@ namespace TradeServer
         {
             BoRequestCallback answer;
             Action raise;
+            Thread.Sleep(_latency);
             lock (_lock)
             {
                 answer = OpenPosition(request);
