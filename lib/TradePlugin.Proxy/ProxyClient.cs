@@ -13,14 +13,12 @@ namespace TradePlugin.Proxy
     {
         private readonly ITradeServer _server;
 
+        private bool _isConnected;
+
         public ProxyClient(ITradeServer server)
         {
             _server = server;
-            _server.AccountReceived += account =>
-            {
-                ClientInfo.AccountInfo = account;
-                AccountUpdated(account);
-            };
+            _server.AccountReceived += account => ClientInfo.AccountInfo = account;
             _server.BalanceReceived += (balance, freeMargin) =>
             {
                 Balance = balance;
@@ -56,8 +54,6 @@ namespace TradePlugin.Proxy
             };
         }
 
-        public event Action<AccountInfo> AccountUpdated = a => { };
-
         public event Action<double> BalanceUpdated = b => { };
 
         public event Action<double> FreeMarginUpdated = m => { };
@@ -73,8 +69,6 @@ namespace TradePlugin.Proxy
         public event Action<BoQuote> QuoteUpdated = q => { };
 
         public event Action<DateTime> ServerTimeUpdated = t => { };
-
-        public bool IsConnected { get; private set; }
 
         public ClientInfo ClientInfo { get; } = new ClientInfo { AccountInfo = new AccountInfo() };
 
@@ -98,17 +92,17 @@ namespace TradePlugin.Proxy
         public void Connect()
         {
             _server.Connect();
-            IsConnected = true;
+            _isConnected = true;
         }
 
         public BoRequestCallback Send(BoRequest request)
         {
-            return IsConnected ? _server.Send(request) : BoRequestCallback.CreateError(request.Guid, RetCodes.NoConnection, "Not connected");
+            return _isConnected ? _server.Send(request) : BoRequestCallback.CreateError(request.Guid, RetCodes.NoConnection, "Not connected");
         }
 
         public BoRequestCallback Send(FxRequest request)
         {
-            return IsConnected ? _server.Send(request) : BoRequestCallback.CreateError(request.Guid, RetCodes.NoConnection, "Not connected");
+            return _isConnected ? _server.Send(request) : BoRequestCallback.CreateError(request.Guid, RetCodes.NoConnection, "Not connected");
         }
     }
 }
