@@ -9,7 +9,6 @@ using Client.GUI.Base.Properties;
 using Shared.Public;
 using TradePlugin.Proxy;
 using TradePlugin.Proxy.Data;
-using TradeServer;
 using Xunit;
 
 namespace TradeEA.Tests
@@ -18,21 +17,23 @@ namespace TradeEA.Tests
     /// Runs of 100 on EURUSD for 60 s at 80% against the server stand-in (balance 10000, the
     /// stake taken at the open), on a clock moved by hand.
     /// </summary>
-    public class AutoTradeModelTests
+    public class AutoTradeModelTests : IDisposable
     {
         private readonly List<string> _messages = new List<string>();
-        private readonly TradeServerStub _server;
+        private readonly Program _program = new Program();
         private readonly ProxyClient _proxy;
         private readonly AutoTradeModel _model;
-        private DateTimeOffset _now = new DateTimeOffset(2024, 1, 1, 10, 0, 0, TimeSpan.Zero);
 
         public AutoTradeModelTests()
         {
-            _server = new TradeServerStub(() => _now);
-            _proxy = new ProxyClient(_server);
-            _proxy.Connect();
-            _model = new AutoTradeModel(_proxy, new NewOrderModel(_proxy));
+            _proxy = _program.Get<ProxyClient>();
+            _model = _program.Get<AutoTradeModel>();
             _model.MessageRequest += (s, e) => _messages.Add(e.Message);
+        }
+
+        public void Dispose()
+        {
+            _program.Dispose();
         }
 
         [Fact]
@@ -107,9 +108,8 @@ namespace TradeEA.Tests
             var trade = _proxy.Trades.Single(t => t.CloseTime == null);
             var move = favor * 0.001m * (trade.Action == TradeAction.Buy ? 1 : -1);
             Assert.Equal(trade.Ticket, _model.IsRunning ? _model.Ticket : trade.Ticket);
-            _server.SetPrice(trade.Symbol, trade.OpenPrice + move);
-            _now = _now.AddSeconds(60);
-            _server.Tick();
+            _program.Server.SetPrice(trade.Symbol, trade.OpenPrice + move);
+            _program.Pass(60);
         }
 
         private void AssertEnded(string message, params TradeAction[] actions)
