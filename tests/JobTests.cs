@@ -43,6 +43,8 @@ namespace TradeEA.Tests
             using (var program = new Program())
             {
                 var proxy = program.Get<ProxyClient>();
+                var freeMargin = 0d;
+                proxy.FreeMarginUpdated += m => freeMargin = m;
                 program.Get<NewOrderViewModel>();
                 program.Get<MidlineTradingViewModel>();
                 var events = program.Get<IEventAggregator>();
@@ -50,7 +52,7 @@ namespace TradeEA.Tests
                 events.GetEvent<CompositePresentationEvent<BoRequest>>().Publish(BoRequest.Create(TradeAction.Sell, 50, "GBPUSD", 60, 78, 0, false));
                 events.GetEvent<CompositePresentationEvent<FxRequest>>().Publish(FxRequest.Create(TradeAction.Buy, 2, "EURUSD", 1.0851m, 0, 0));
 
-                Program.WaitFor(() => proxy.Trades.Length == 1 && proxy.FreeMargin == 9950 - 2000);
+                Program.WaitFor(() => proxy.Trades.Length == 1 && freeMargin == 9950 - 2000);
                 Assert.Equal(TradeAction.Sell, proxy.Trades[0].Action);
             }
         }
@@ -95,7 +97,8 @@ namespace TradeEA.Tests
         {
             using (var program = new Program())
             {
-                var proxy = program.Get<ProxyClient>();
+                var freeMargin = 0d;
+                program.Get<ProxyClient>().FreeMarginUpdated += m => freeMargin = m;
                 var forex = program.Get<MidlineTradingViewModel>();
                 forex.SelectedSymbol = forex.Symbols.Single(s => s.Symbol == "EURUSD");
                 program.Server.Tick();
@@ -110,7 +113,7 @@ namespace TradeEA.Tests
                 forex.SelectedAmount = 1234;
                 Assert.Equal(1.23m, forex.CurrentLots);
                 forex.AskCommand.Execute(null);
-                Program.WaitFor(() => proxy.FreeMargin == 10000 - 1230);
+                Program.WaitFor(() => freeMargin == 10000 - 1230);
                 Program.WaitFor(() => !forex.IsProcessing);
             }
         }

@@ -22,7 +22,6 @@ namespace TradePlugin.Proxy
             _server.BalanceReceived += (balance, freeMargin) =>
             {
                 Balance = balance;
-                FreeMargin = freeMargin;
                 BalanceUpdated(balance);
                 FreeMarginUpdated(freeMargin);
             };
@@ -73,8 +72,6 @@ namespace TradePlugin.Proxy
         public ClientInfo ClientInfo { get; } = new ClientInfo { AccountInfo = new AccountInfo() };
 
         public double Balance { get; private set; }
-
-        public double FreeMargin { get; private set; }
 
         public SymbolConfiguration[] BoSymbols { get; private set; } = new SymbolConfiguration[0];
 

@@ -43,15 +43,9 @@ namespace MahApps.Metro
             Accents = new[]
             {
                 MakeAccent("Blue", Color.FromRgb(0x1B, 0xA1, 0xE2)),
-                MakeAccent("Green", Color.FromRgb(0x60, 0xA9, 0x17)),
-                MakeAccent("Orange", Color.FromRgb(0xFA, 0x68, 0x00)),
-                MakeAccent("Red", Color.FromRgb(0xE5, 0x14, 0x00)),
-                MakeAccent("Purple", Color.FromRgb(0x64, 0x59, 0xDF))
+                MakeAccent("Orange", Color.FromRgb(0xFA, 0x68, 0x00))
             };
-            var theme = new ResourceDictionary();
-            theme.Add("WhiteBrush", Frozen(Colors.White));
-            theme.Add("BlackBrush", Frozen(Colors.Black));
-            BaseLight = new AppTheme("BaseLight", theme);
+            BaseLight = new AppTheme("BaseLight", new ResourceDictionary());
         }
 
         public static Accent GetAccent(string name)
@@ -87,20 +81,12 @@ namespace MahApps.Metro
 
         private static Accent MakeAccent(string name, Color color)
         {
-            var darker = Color.FromRgb((byte)(color.R * 0.8), (byte)(color.G * 0.8), (byte)(color.B * 0.8));
-            var resources = new ResourceDictionary();
-            resources.Add("AccentColor", color);
-            resources.Add("AccentColorBrush", Frozen(color));
-            resources.Add("HighlightBrush", Frozen(darker));
-            return new Accent(name, resources);
-        }
-
-        // Frozen brushes can be read from any thread.
-        private static SolidColorBrush Frozen(Color color)
-        {
+            // Frozen, so the brush can be read from any thread.
             var brush = new SolidColorBrush(color);
             brush.Freeze();
-            return brush;
+            var resources = new ResourceDictionary();
+            resources.Add("AccentColorBrush", brush);
+            return new Accent(name, resources);
         }
     }
 }

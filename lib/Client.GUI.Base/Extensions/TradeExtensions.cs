@@ -84,7 +84,6 @@ namespace Client.GUI.Base.Extensions
         /// </summary>
         public static TradeResult GetResult(this TradeAction action, double openPrice, double closePrice, int digits)
         {
-            digits = Math.Max(0, Math.Min(15, digits));
             var change = Math.Round(closePrice, digits).CompareTo(Math.Round(openPrice, digits));
             if (change == 0)
             {

@@ -12,11 +12,6 @@ namespace Client.GUI.Base.Extensions
         /// </summary>
         public static decimal FindClosest(this SortedSet<decimal> set, decimal value)
         {
-            if (set.Count == 0)
-            {
-                throw new InvalidOperationException("The set is empty.");
-            }
-
             decimal? lower = null;
             foreach (var item in set)
             {
