@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using Client.GUI.Base.Data;
 using Client.GUI.Base.Hooking;
@@ -101,6 +103,8 @@ namespace TradeEA.Tests
                 program.Get<ProxyClient>().FreeMarginUpdated += m => freeMargin = m;
                 var forex = program.Get<MidlineTradingViewModel>();
                 forex.SelectedSymbol = forex.Symbols.Single(s => s.Symbol == "EURUSD");
+                forex.SelectedAmount = 100;
+                Assert.Equal(0, forex.CurrentLots);
                 program.Server.Tick();
                 program.Server.SetPrice("EURUSD", 1.1m);
                 Assert.Equal(10, forex.AmountMin);
@@ -163,9 +167,13 @@ namespace TradeEA.Tests
         [Fact]
         public void TerminalSymbolIsFollowedWithItsTranslation()
         {
-            using (var program = new Program())
+            using (var program = new Program(false))
             {
                 var manual = program.Get<NewOrderViewModel>().Base;
+                var listed = new List<int>();
+                ((INotifyPropertyChanged)manual).PropertyChanged += (s, e) => { if (e.PropertyName == "Symbols") listed.Add(manual.Symbols.Count); };
+                program.Get<ProxyClient>().Connect();
+                Assert.DoesNotContain(0, listed);
                 var auto = program.Get<AutoTradeViewModelBase>().Base;
                 var forex = program.Get<MidlineTradingViewModel>();
                 var autoSymbol = auto.SelectedSymbol;

@@ -104,6 +104,17 @@ namespace TradeEA.Tests
 
                 program.Server.SetPrice("EURUSD", 1.1m);
                 Assert.Equal(8000, forex.AmountMax);
+
+                Program.WaitFor(() => !forex.IsProcessing);
+                sent = null;
+                forex.SelectedSymbol = forex.Symbols.Single(s => s.Symbol == "USDJPY");
+                forex.BidCommand.Execute(null);
+                Program.WaitFor(() => !forex.IsProcessing);
+                Assert.Null(sent);
+                program.Server.SetPrice("USDJPY", 150m);
+                forex.BidCommand.Execute(null);
+                Program.WaitFor(() => sent != null);
+                Assert.Equal(150m, sent.Price);
             }
         }
 

@@ -288,12 +288,15 @@ namespace TradeEA.Client.ViewModels
 
         private void UpdateConfiguration()
         {
-            this.Symbols = new List<LocalizedSymbolInfo>();
+            var localizedSymbols = new List<LocalizedSymbolInfo>();
             var symbols = this._boConfigurationStorage.GetBoSymbols(this.IsAuto);
             foreach (var configurationSymbol in symbols)
             {
-                this.Symbols.Add(new LocalizedSymbolInfo(configurationSymbol));
+                localizedSymbols.Add(new LocalizedSymbolInfo(configurationSymbol));
             }
+
+            // Assigned once filled, so bindings read the symbols even before translations come.
+            this.Symbols = localizedSymbols;
 
             this.UpdateLocalizationSymbols();
         }

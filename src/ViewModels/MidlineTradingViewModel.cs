@@ -52,6 +52,9 @@ namespace TradeEA.Client.ViewModels
             get { return _selectedSymbol; }
             set
             {
+                // The old symbol's quote is cleared before the switch, so no order is built from
+                // it; trading waits for a quote of the new symbol.
+                CurrentQuote = new BoQuote();
                 SetProperty(ref _selectedSymbol, value);
                 ResetAmountLimits();
             }
@@ -102,14 +105,14 @@ namespace TradeEA.Client.ViewModels
         public decimal SelectedAmount
         {
             get { return _selectedAmount; }
-            // The field is stored first, so the lots are computed from the new amount. A zero
-            // margin requirement throws DivideByZeroException here.
+            // The field is stored first, so the lots are computed from the new amount. Without a
+            // margin requirement (no quote yet) there are no lots.
             set
             {
                 SetProperty(ref _selectedAmount, value);
                 ProfitTarget = TakeProfit * value;
                 LargestLoss = StopLoss * value;
-                CurrentLots = CalculateCurrentLots(CurrentQuote.MarginRequired);
+                CurrentLots = CurrentQuote.MarginRequired == decimal.Zero ? decimal.Zero : CalculateCurrentLots(CurrentQuote.MarginRequired);
             }
         }
 
