@@ -49,9 +49,9 @@ namespace TradeEA.Client.ViewModels
                     // Changes smaller than half a cent are ignored, so rebinding a rounded value
                     // does not loop or re-raise change notifications.
                     if (Math.Abs(oldValue - newValue) < 0.005) return;
-                    // An unset or non-positive stop loss, or one above the balance, is replaced by
+                    // A zero or negative stop loss, or one above the balance, is replaced by
                     // the balance rounded down; for a balance of 1234.56 it becomes 1234.
-                    if ((oldValue <= 0) || (newValue > Balance))
+                    if ((newValue <= 0) || (newValue > Balance))
                     {
                         value = Math.Floor(_balance);
                     }

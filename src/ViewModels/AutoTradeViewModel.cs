@@ -139,6 +139,7 @@ namespace TradeEA.Client.ViewModels
         {
             // All values are captured at submit time. Later edits do not affect a run already
             // started.
+            this.InitialBalance = this.Balance;
             var parameters = new AutoRequestParams
                 {
                     Profit = (double)this.Base.Profit,

@@ -54,7 +54,7 @@ namespace TradeEA.Client.ViewModels
         public double InitialBalance
         {
             get { return _initialBalance; }
-            private set { SetProperty(ref _initialBalance, value); }
+            protected set { SetProperty(ref _initialBalance, value); }
         }
 
         public ICommand StopCommand { get; private set; }

@@ -82,11 +82,11 @@ namespace TradeEA.Client.ViewModels
             var controller = _dialogController;
             // Only the progress dialog opened for this same request Guid is closed; a callback for
             // another request leaves it open.
-            if (controller != null && controller.First == callback.Guid)
+            if (controller != null && controller.First == callback.Guid
+                && Interlocked.CompareExchange(ref _dialogController, null, controller) == controller)
             {
-                // Cleared before closing so the cancel poller does not close the same dialog
-                // again.
-                _dialogController = null;
+                // Cleared before closing, in one step, so the cancel poller does not close the
+                // same dialog again.
                 controller.Second.CloseAsync()
                     .Wait(); //Метод CloseAsync() запускает анимацию закрытия окна, и возвращает s управление, не дожидаясь события Closed/ClosedAsync :(
                 if (!callback.IsError)
@@ -140,9 +140,9 @@ namespace TradeEA.Client.ViewModels
 
             //Закрыть диалог "В работе", если он открыт
             var controller = _dialogController;
-            if (controller != null && controller.First == callback.Guid)
+            if (controller != null && controller.First == callback.Guid
+                && Interlocked.CompareExchange(ref _dialogController, null, controller) == controller)
             {
-                _dialogController = null;
                 controller.Second.CloseAsync()
                     .Wait(); //Метод CloseAsync() запускает анимацию закрытия окна, и возвращает s управление, не дожидаясь события Closed/ClosedAsync :(
                 if (!callback.IsError)
@@ -294,11 +294,11 @@ namespace TradeEA.Client.ViewModels
 
                     var dialogController = controller.Second;
 
-                    if (dialogController.IsCanceled)
+                    if (dialogController.IsCanceled
+                        && Interlocked.CompareExchange(ref _dialogController, null, controller) == controller)
                     {
-                        // Cleared first so the close is queued only once and a later callback does
-                        // not close it again.
-                        _dialogController = null;
+                        // Cleared first, in one step, so the close is queued only once and a
+                        // callback does not close it again.
                         Action hideAction = () => { dialogController.CloseAsync(); };
                         MainWindow.Dispatcher.BeginInvoke(hideAction);
                     }

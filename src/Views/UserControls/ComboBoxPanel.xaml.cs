@@ -35,7 +35,7 @@ namespace TradeEA.Client.Views.UserControls
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
-            _logger = LogManager.GetLogger(_logger.Name +" " + Name);
+            _logger = LogManager.GetLogger("ComboBoxPanel " + Name);
         }
 
         private void ComboBoxOnSelectionChanged(object sender, SelectionChangedEventArgs args)
