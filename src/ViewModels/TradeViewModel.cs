@@ -7,7 +7,7 @@ using Client.GUI.Base.Extensions;
 using Client.GUI.Base.Prism;
 using RetCodes = TradePlugin.Proxy.Data.RetCodes;
 using Shared.Public;
-using UserControl = TradeEA.Client.Views.UserControls.ProgressBlock;
+using TradeEA.Client.Views.UserControls;
 
 namespace TradeEA.Client.ViewModels
 {
@@ -94,7 +94,7 @@ namespace TradeEA.Client.ViewModels
                     };
                 }
 
-                var userControl = new UserControl
+                var userControl = new ProgressBlock
                 {
                     Model = this
                 };
@@ -148,8 +148,8 @@ namespace TradeEA.Client.ViewModels
                 Trade.Digits).ToBrush();
         }
 
-        private UserControl _progressInst;
-        public UserControl ProgressInst
+        private ProgressBlock _progressInst;
+        public ProgressBlock ProgressInst
         {
             get { return _progressInst; }
             set

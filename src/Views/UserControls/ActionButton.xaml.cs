@@ -24,20 +24,19 @@ namespace TradeEA.Client.Views.UserControls
         }
 
         /// <summary>
-        /// The registered name is "TradeActionType", not the field's name, and bindings use that
-        /// name. Each change re-renders the button through Target.
+        /// Each change re-renders the button through OnTradeActionTypeChanged.
         /// </summary>
-        public static readonly DependencyProperty BinaryActionTypeProperty = DependencyProperty.Register("TradeActionType", typeof(TradeActionType), typeof(ActionButton),new PropertyMetadata(default(TradeActionType), Target));
+        public static readonly DependencyProperty TradeActionTypeProperty = DependencyProperty.Register("TradeActionType", typeof(TradeActionType), typeof(ActionButton),new PropertyMetadata(default(TradeActionType), OnTradeActionTypeChanged));
 
-        private static void Target(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
+        private static void OnTradeActionTypeChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
             ((ActionButton)dependencyObject).RefreshView();
         }
 
         public TradeActionType TradeActionType
         {
-            get { return (TradeActionType)GetValue(BinaryActionTypeProperty); }
-            set { SetValue(BinaryActionTypeProperty, value);}
+            get { return (TradeActionType)GetValue(TradeActionTypeProperty); }
+            set { SetValue(TradeActionTypeProperty, value);}
         }
 
         public static readonly DependencyProperty IsFirstProperty = DependencyProperty.Register("IsFirst", typeof (bool), typeof (ActionButton), new PropertyMetadata(default(bool)));

@@ -15,7 +15,7 @@ namespace TradeEA.Client.Views.UserControls
         /// None of these properties has a change callback. They only hold values for the markup to
         /// bind to, and TradeActionType defaults to the enum's zero value.
         /// </summary>
-        public static readonly DependencyProperty BinaryActionTypeProperty = DependencyProperty.Register("TradeActionType", typeof(TradeActionType), typeof(ActionButtons));
+        public static readonly DependencyProperty TradeActionTypeProperty = DependencyProperty.Register("TradeActionType", typeof(TradeActionType), typeof(ActionButtons));
         /// <summary>
         /// The default must be a boxed decimal (0M). An int 0 would not match the property type,
         /// and registration would throw.
@@ -26,8 +26,8 @@ namespace TradeEA.Client.Views.UserControls
 
         public TradeActionType TradeActionType
         {
-            get { return (TradeActionType) GetValue(BinaryActionTypeProperty); }
-            set { SetValue(BinaryActionTypeProperty, value); }
+            get { return (TradeActionType) GetValue(TradeActionTypeProperty); }
+            set { SetValue(TradeActionTypeProperty, value); }
         }
 
         public decimal CurrentPrice
