@@ -19,7 +19,7 @@ using ServerNames = TradeEA.Client.Properties.ServerNames;
 namespace TradeEA.Client.ViewModels
 {
     /// <summary>
-    /// MainWindowVeiwModel for different clients
+    /// MainWindowViewModel for different clients
     /// </summary>
     internal class MainWindowViewModel : BusyBindableBase, IMainWindowViewModel
     {
@@ -81,8 +81,7 @@ namespace TradeEA.Client.ViewModels
             get
             {
                 // Falls back to the raw server prefix when no localized name exists for it.
-                string name = ServerNames.ResourceManager.GetString(_serverName) ?? _serverName;
-                return $"{name}";
+                return ServerNames.ResourceManager.GetString(_serverName) ?? _serverName;
             }
         }
 

@@ -68,18 +68,18 @@ namespace TradeEA.Client.ViewModels
 
         private IEnumerable<AmountInfo> _symbols;
 
-        private BoQuote _currentquote;
+        private BoQuote _currentQuote;
 
         public BoQuote CurrentQuote
         {
-            get { return _currentquote; }
+            get { return _currentQuote; }
             // Prices are copied before the quote is stored, and a null quote throws here. Trading
             // is possible only when a margin per lot is known.
             set
             {
                 CurrentAskPrice = value.Ask;
                 CurrentBidPrice = value.Bid;
-                SetProperty(ref _currentquote, value);
+                SetProperty(ref _currentQuote, value);
                 IsTradeAvailable = CurrentQuote.MarginRequired != decimal.Zero;
             }
         }
@@ -372,10 +372,10 @@ namespace TradeEA.Client.ViewModels
                 Logger.Debug($"SL %: {StopLoss * 100}");
                 Logger.Debug($"TP %: {TakeProfit * 100}");
 
-                var marginPerLots = CurrentQuote.MarginRequired;
-                Logger.Debug($"Margin per Lot: {marginPerLots}");
+                var marginPerLot = CurrentQuote.MarginRequired;
+                Logger.Debug($"Margin per Lot: {marginPerLot}");
 
-                var currentLots = CalculateCurrentLots(marginPerLots);
+                var currentLots = CalculateCurrentLots(marginPerLot);
                 Logger.Debug($"Current lots: {currentLots}");
 
                 var deltaPerLot = CurrentQuote.DeltaPerLot;

@@ -5,7 +5,7 @@ using Client.GUI.Base.Models;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Practices.Prism.Events;
 using TradePlugin.Proxy.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace TradeEA.Client.ViewModels
 {

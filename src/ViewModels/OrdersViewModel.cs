@@ -37,12 +37,12 @@ namespace TradeEA.Client.ViewModels
         {
             // Only open trades of the quoted symbol get the new bid; closed trades keep their
             // recorded close price.
-            var trades2Update =
+            var tradesToUpdate =
                 Trades.Where(t => !t.Trade.CloseTime.HasValue && t.Trade.Symbol == boQuote.Symbol);
 
-            if (trades2Update != null)
+            if (tradesToUpdate != null)
             {
-                foreach (var trade in trades2Update)
+                foreach (var trade in tradesToUpdate)
                 {
                     trade.SetCurrentPrice(boQuote.Bid);
                 }
